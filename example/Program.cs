@@ -1,0 +1,34 @@
+// Plays the phone app's part: runs the library's jobs on what the command line gives.
+// Usage: dotnet run --project example -- NAME VALUE [VERSION-ADDRESS]
+using System;
+using System.IO;
+using System.Threading;
+using NorthernLights;
+
+if (args.Length < 2)
+{
+    Console.WriteLine("usage: Example NAME VALUE [VERSION-ADDRESS]");
+    return;
+}
+string name = args[0], value = args[1], address = args.Length > 2 ? args[2] : "";
+// The phone runs an app in its own folder, where its WMAppManifest.xml lies.
+Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+
+StateVariables.Set(name, value);
+Console.WriteLine($"session state: {name} = {StateVariables.Get<string>(name)}");
+
+Console.WriteLine($"persistent, from the last run: {name} = {PersistentVariables.Get<string>(name) ?? "(none)"}");
+PersistentVariables.Set(name, value);
+Console.WriteLine($"persistent, now: {name} = {PersistentVariables.Get<string>(name)}");
+
+string json = Serializer.WriteFromObject(new[] { name, value });
+Console.WriteLine($"JSON: {json}, read back: {string.Join(" = ", Serializer.ReadToObject<string[]>(json))}");
+
+Console.WriteLine($"app version: {VersionManagement.GetVersion()}");
+using (var newer = new ManualResetEventSlim())
+{
+    VersionManagement.CheckForNewVersion(address, newer.Set);
+    Console.WriteLine(newer.Wait(3000) ? $"a newer version is served at {address}" : "no newer version found");
+}
+
+new DebugLogger().Write("example done for {0}", name);

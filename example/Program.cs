@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Threading;
 using NorthernLights;
+using NorthernLights.Controls;
 
 if (args.Length < 2)
 {
@@ -30,5 +31,13 @@ using (var newer = new ManualResetEventSlim())
     VersionManagement.CheckForNewVersion(address, newer.Set);
     Console.WriteLine(newer.Wait(3000) ? $"a newer version is served at {address}" : "no newer version found");
 }
+
+var bar = new MyPerformanceProgressBar { IsBusy = true };
+using (var queued = new ManualResetEventSlim())
+{
+    bar.Dispatcher.BeginInvoke(queued.Set);
+    queued.Wait();
+}
+Console.WriteLine($"busy bar: IsBusy = {bar.IsBusy}, IsIndeterminate = {bar.IsIndeterminate}");
 
 new DebugLogger().Write("example done for {0}", name);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading;
 using NorthernLights;
 using NorthernLights.Controls;
+using NorthernLights.Encryption;
 
 if (args.Length < 2)
 {
@@ -21,6 +22,9 @@ Console.WriteLine($"session state: {name} = {StateVariables.Get<string>(name)}")
 Console.WriteLine($"persistent, from the last run: {name} = {PersistentVariables.Get<string>(name) ?? "(none)"}");
 PersistentVariables.Set(name, value);
 Console.WriteLine($"persistent, now: {name} = {PersistentVariables.Get<string>(name)}");
+
+ProtectData.Protect("passphrase", "protected_" + name, value);
+Console.WriteLine($"protected and read back: {ProtectData.Unprotect<string>("passphrase", "protected_" + name)}");
 
 string json = Serializer.WriteFromObject(new[] { name, value });
 Console.WriteLine($"JSON: {json}, read back: {string.Join(" = ", Serializer.ReadToObject<string[]>(json))}");

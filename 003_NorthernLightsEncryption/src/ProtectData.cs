@@ -18,7 +18,7 @@ namespace NorthernLights.Encryption
             /* generate a new salt for each password */
             byte[] salt = Core.ByteGenerator.Generate(n);
             /* serialize it to get a valid Json string at the end */
-            string serialized = NorthernLights.Encryption.Serializer.WriteFromObject<T>(item);
+            string serialized = NorthernLights.Serializer.WriteFromObject<T>(item);
             /* turn our serialized data into a byte array */
             byte[] itemBytes = System.Text.Encoding.UTF8.GetBytes(serialized);
             /* turn the passphrase into a byte array */
@@ -30,10 +30,10 @@ namespace NorthernLights.Encryption
             /* convert the salt to a base64 string */
             string saltInfo = System.Convert.ToBase64String(salt);
             /* save the encrypted data and salt as persistent variables */
-            PersistentVariables.PersistentVariables.Set(key, password);
+            PersistentVariables.Set(key, password);
             // The salt is kept next to the data under key + "_SALT", so a caller key ending in
             // "_SALT" can overwrite another entry's salt.
-            PersistentVariables.PersistentVariables.Set(key + saltSuffix, saltInfo);
+            PersistentVariables.Set(key + saltSuffix, saltInfo);
         }
 
         public static T Unprotect<T>(string passphrase, string key)
@@ -41,8 +41,8 @@ namespace NorthernLights.Encryption
             if (string.IsNullOrEmpty(passphrase) || string.IsNullOrEmpty(key))
                 return default(T);
 
-            string saltValue = PersistentVariables.PersistentVariables.Get<string>(key + saltSuffix);
-            string pwdValue = PersistentVariables.PersistentVariables.Get<string>(key);
+            string saltValue = PersistentVariables.Get<string>(key + saltSuffix);
+            string pwdValue = PersistentVariables.Get<string>(key);
             // The data and the salt are stored under two keys, so if either is missing the entry
             // is treated as absent and default(T) comes back.
             if(string.IsNullOrEmpty(saltValue) || string.IsNullOrEmpty(pwdValue))
@@ -59,21 +59,21 @@ namespace NorthernLights.Encryption
             
             // Decrypt must use the same salt that Protect stored for this key; a different
             // passphrase yields bytes that fail to decrypt or do not parse back as T.
-            return NorthernLights.Encryption.Serializer.ReadToObject<T>(System.Text.Encoding.UTF8.GetString(unscrypted, 0, unscrypted.Length));
+            return NorthernLights.Serializer.ReadToObject<T>(System.Text.Encoding.UTF8.GetString(unscrypted, 0, unscrypted.Length));
         }
 
         public static void Delete(string key)
         {
-            PersistentVariables.PersistentVariables.Delete(key);
+            PersistentVariables.Delete(key);
             // Both entries are removed so no orphaned salt is left behind.
-            PersistentVariables.PersistentVariables.Delete(key + saltSuffix);
+            PersistentVariables.Delete(key + saltSuffix);
         }
 
         public static bool Exists(string key)
         {
             // This checks only the data entry, not the salt, so it can return true where Unprotect
             // returns default(T).
-            return PersistentVariables.PersistentVariables.Exists(key);
+            return PersistentVariables.Exists(key);
         }
     }
 }

@@ -11,12 +11,12 @@ namespace NorthernLights.Encryption
             if (string.IsNullOrEmpty(passphrase) || string.IsNullOrEmpty(key) || item == null)
                 return;
 
-            // The salt is n bytes, freshly generated on each call, so saving the same item twice
-            // gives different ciphertext.
-            int n = 400;
+            // The salt is saltLength bytes, freshly generated on each call, so saving the same item
+            // twice gives different ciphertext.
+            int saltLength = 400;
 
             /* generate a new salt for each password */
-            byte[] salt = Core.ByteGenerator.Generate(n);
+            byte[] salt = Core.ByteGenerator.Generate(saltLength);
             /* serialize it to get a valid Json string at the end */
             string serialized = NorthernLights.Serializer.WriteFromObject<T>(item);
             /* turn our serialized data into a byte array */
@@ -24,16 +24,16 @@ namespace NorthernLights.Encryption
             /* turn the passphrase into a byte array */
             byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(passphrase);
             /* encrypt our object using the passphrase as password and the salt as the, well, salt */
-            byte[] scrypted = NorthernLights.Encryption.Symmetric.Encryption.Encrypt(itemBytes, passwordBytes, salt);
+            byte[] encrypted = NorthernLights.Encryption.Symmetric.Encryption.Encrypt(itemBytes, passwordBytes, salt);
             /* convert the encrypted byte array to Base64 */
-            string password = System.Convert.ToBase64String(scrypted);
+            string dataValue = System.Convert.ToBase64String(encrypted);
             /* convert the salt to a base64 string */
-            string saltInfo = System.Convert.ToBase64String(salt);
+            string saltValue = System.Convert.ToBase64String(salt);
             /* save the encrypted data and salt as persistent variables */
-            PersistentVariables.Set(key, password);
+            PersistentVariables.Set(key, dataValue);
             // The salt is kept next to the data under key + "_SALT", so a caller key ending in
             // "_SALT" can overwrite another entry's salt.
-            PersistentVariables.Set(key + saltSuffix, saltInfo);
+            PersistentVariables.Set(key + saltSuffix, saltValue);
         }
 
         public static T Unprotect<T>(string passphrase, string key)
@@ -42,24 +42,24 @@ namespace NorthernLights.Encryption
                 return default(T);
 
             string saltValue = PersistentVariables.Get<string>(key + saltSuffix);
-            string pwdValue = PersistentVariables.Get<string>(key);
+            string dataValue = PersistentVariables.Get<string>(key);
             // The data and the salt are stored under two keys, so if either is missing the entry
             // is treated as absent and default(T) comes back.
-            if(string.IsNullOrEmpty(saltValue) || string.IsNullOrEmpty(pwdValue))
+            if(string.IsNullOrEmpty(saltValue) || string.IsNullOrEmpty(dataValue))
                 return default(T);
 
             /* convert the salt from Base64 String form to byte array */
             byte[] salt = System.Convert.FromBase64String(saltValue);
             /* convert the encrypted data from Base64 String form to byte array */
-            byte[] scrypted = System.Convert.FromBase64String(pwdValue);
+            byte[] encrypted = System.Convert.FromBase64String(dataValue);
             /* convert the passphrase string to a byte array */
             byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(passphrase);
             /* decrypt our object using the passphrase, the salt and out encrypted data */
-            byte[] unscrypted = NorthernLights.Encryption.Symmetric.Encryption.Decrypt(scrypted, passwordBytes, salt);
+            byte[] decrypted = NorthernLights.Encryption.Symmetric.Encryption.Decrypt(encrypted, passwordBytes, salt);
             
             // Decrypt must use the same salt that Protect stored for this key; a different
             // passphrase yields bytes that fail to decrypt or do not parse back as T.
-            return NorthernLights.Serializer.ReadToObject<T>(System.Text.Encoding.UTF8.GetString(unscrypted, 0, unscrypted.Length));
+            return NorthernLights.Serializer.ReadToObject<T>(System.Text.Encoding.UTF8.GetString(decrypted, 0, decrypted.Length));
         }
 
         public static void Delete(string key)

@@ -48,21 +48,19 @@ namespace NorthernLights
         {
             // A missing name or a stored value that cannot be cast to T both yield default(T); the
             // empty catch swallows the cast failure.
-            var o = default(T);
+            var result = default(T);
             try
             {
+                if (appService.State.ContainsKey(name))
                 {
-                    if (appService.State.ContainsKey(name))
-                    {
-                        o = (T)appService.State[name];
-                    }
+                    result = (T)appService.State[name];
                 }
             }
             catch
             {
 
             }
-            return o;
+            return result;
         }
     }
 }

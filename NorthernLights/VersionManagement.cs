@@ -25,8 +25,7 @@ namespace NorthernLights
         /// </summary>
         public static Version GetVersion()
         {
-            Version appVersion = null;
-            appVersion = StateVariables.Get<Version>(VariableAppVersion);
+            Version appVersion = StateVariables.Get<Version>(VariableAppVersion);
 
             if (appVersion == null)
             {
@@ -163,9 +162,9 @@ namespace NorthernLights
                                             {
                                                 action.Invoke();
                                             }
-                                            catch (Exception ex2)
+                                            catch (Exception ex)
                                             {
-                                                logger.Write("Failed to run action! {0}.", ex2.Message);
+                                                logger.Write("Failed to run action! {0}.", ex.Message);
                                             }
                                         }
                                     }

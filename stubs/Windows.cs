@@ -82,12 +82,6 @@ namespace System.Windows.Controls
     }
 }
 
-namespace System.Windows.Ink
-{
-    // Only so that the parts' using directive resolves; nothing of it is called.
-    public class StrokeCollection { }
-}
-
 namespace Microsoft.Phone.Controls
 {
     public class PerformanceProgressBar : System.Windows.Controls.ProgressBar { }

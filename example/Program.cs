@@ -1,4 +1,4 @@
-// Plays the phone app's part: runs the library's jobs on what the command line gives.
+// Plays the phone app's part: calls each part of the library with what the command line gives.
 // Usage: dotnet run --project example -- NAME VALUE [VERSION-ADDRESS]
 using System;
 using System.IO;
